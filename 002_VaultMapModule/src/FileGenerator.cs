@@ -588,10 +588,8 @@ namespace VaultMapModule
         /// </summary>
         internal Vault GetVault(string connectionString)
         {
-            // The server application is created as a COM object from its CLSID, so the API has to
-            // be registered on this machine.
-            Type vaultApplicationType = Marshal.GetTypeFromCLSID(new Guid("A4983314-D6D1-4EDA-9C5C-CB7CF221DABC"));
-            MFilesServerApplication vaultApplication = (MFilesServerApplication)Activator.CreateInstance(vaultApplicationType);
+            // The server application is made the way SystemVault makes it.
+            MFilesServerApplication vaultApplication = new MFilesServerApplication();
 
             // Splitting on ';' means that no value, the password included, can contain a
             // semicolon.

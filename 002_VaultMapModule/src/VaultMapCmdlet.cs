@@ -1,6 +1,7 @@
 using Microsoft.Build.Evaluation;
 using Microsoft.Build.Execution;
 using System.Collections.Generic;
+using System.IO;
 using System.Management.Automation;
 using Project = Microsoft.Build.Evaluation.Project;
 
@@ -61,9 +62,9 @@ namespace VaultMapModule
             var vault = fileGenerator.GetVault(connectionString);
 
             var mappingPath = string.Format("{0}", projectPath);
-            var projectFileName = string.Format("{0}\\\\{1}.csproj", mappingPath, projectName);
-            var csVaultModelsPath = string.Format("{0}\\\\VaultModels\\\\", mappingPath);
-            var csVaultRepositoriesPath = string.Format("{0}\\\\VaultRepositories\\\\", mappingPath);
+            var projectFileName = Path.Combine(mappingPath, projectName + ".csproj");
+            var csVaultModelsPath = Path.Combine(mappingPath, "VaultModels") + Path.DirectorySeparatorChar;
+            var csVaultRepositoriesPath = Path.Combine(mappingPath, "VaultRepositories") + Path.DirectorySeparatorChar;
             WriteObject("Load project");
             ProjectCollection pc = new ProjectCollection();
             Project project = pc.LoadProject(projectFileName);

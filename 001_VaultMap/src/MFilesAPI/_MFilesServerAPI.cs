@@ -155,7 +155,6 @@ namespace MFilesAPI
 	/// <summary>
 	/// The numeric values are sent to the server as they are and must stay as declared.
 	/// </summary>
-	[TypeIdentifier("b9c079aa-92dd-4fb4-a0e0-aa3198955b45", "MFilesAPI.MFAuthType")]
 	public enum MFAuthType
 	{
 
@@ -168,7 +167,6 @@ namespace MFilesAPI
 		MFAuthTypeSpecificMFilesUser = 3,
 	}
 
-	[TypeIdentifier("b9c079aa-92dd-4fb4-a0e0-aa3198955b45", "MFilesAPI.MFConditionType")]
 	public enum MFConditionType
 	{
 
@@ -207,7 +205,6 @@ namespace MFilesAPI
 		MFConditionTypeDoesNotContainAnyBitwise = 17,
 	}
 
-	[TypeIdentifier("b9c079aa-92dd-4fb4-a0e0-aa3198955b45", "MFilesAPI.MFDataType")]
 	public enum MFDataType
 	{
 
@@ -265,7 +262,6 @@ namespace MFilesAPI
 		MFSearchFlagResultsFromEachRepository = 128,
 	}
 
-	[TypeIdentifier("b9c079aa-92dd-4fb4-a0e0-aa3198955b45", "MFilesAPI.MFServerConnection")]
 	public enum MFServerConnection
 	{
 

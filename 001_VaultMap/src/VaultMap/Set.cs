@@ -36,7 +36,7 @@ namespace VaultMap
         public IEnumerable<T> Search(SearchConditions searchConditions)
         {
             return Helpers.ObjectHelper.Search(typeof(T), searchConditions)
-                .ConvertAll(x => (T)x);
+                ?.ConvertAll(x => (T)x);
         }
     }
 }
