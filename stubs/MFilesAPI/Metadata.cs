@@ -47,7 +47,8 @@ namespace MFilesAPI
 
 		public ObjType GetObjectType(int ObjectType)
 		{
-			return new ObjType(VaultFileEntry.Get(objectTypes, ObjectType));
+			VaultFileEntry.Get(objectTypes, ObjectType);
+			return new ObjType();
 		}
 
 		public int GetObjectTypeIDByAlias(string Alias)
@@ -57,7 +58,8 @@ namespace MFilesAPI
 
 		public ObjTypeAdmin GetObjectTypeAdmin(int ObjectType)
 		{
-			return new ObjTypeAdmin(VaultFileEntry.Get(objectTypes, ObjectType));
+			VaultFileEntry.Get(objectTypes, ObjectType);
+			return new ObjTypeAdmin();
 		}
 	}
 
@@ -148,42 +150,24 @@ namespace MFilesAPI
 	{
 	}
 
+	/// <summary>
+	/// The project reads no member of an object type.
+	/// </summary>
 	public class ObjType
 	{
-		internal ObjType(VaultFileEntry entry)
-		{
-			ID = entry.ID;
-			Name = entry.Name;
-		}
-
-		public int ID { get; }
-
-		public string Name { get; }
 	}
 
 	public class ObjTypeAdmin
 	{
-		internal ObjTypeAdmin(VaultFileEntry entry)
-		{
-			ObjectType = new ObjType(entry);
-			SemanticAliases = new SemanticAliases(entry.Aliases);
-		}
-
-		public ObjType ObjectType { get; }
-
-		public SemanticAliases SemanticAliases { get; }
 	}
 
 	public class PropertyDef
 	{
 		internal PropertyDef(VaultFileEntry entry)
 		{
-			ID = entry.ID;
 			Name = entry.Name;
 			DataType = entry.DataType;
 		}
-
-		public int ID { get; }
 
 		public string Name { get; }
 

@@ -69,7 +69,7 @@ namespace MFilesAPI
 
 	public class TypedValue
 	{
-		public MFDataType DataType { get; private set; }
+		internal MFDataType DataType { get; private set; }
 
 		/// <summary>
 		/// As it was set, or null when it is NULL.
