@@ -29,15 +29,16 @@ namespace VaultMap.Tests
             Directory.Delete(projectPath, true);
         }
 
-        private int GetVaultModels(string connectionString, bool generateRepositories)
+        private int GetVaultModels(string connectionString, bool generateRepositories, bool withProjectPath = true)
         {
+            string getVaultModels = withProjectPath ? $"Get-VaultModels -ProjectPath '{projectPath}'" : $"Set-Location '{projectPath}'; Get-VaultModels";
             string module = Path.Combine(AppContext.BaseDirectory, "VaultMapModule.dll");
             var start = new ProcessStartInfo("dotnet");
             foreach (string argument in new[] { "tool", "run", "pwsh", "-NoProfile", "-NonInteractive", "-Command" })
             {
                 start.ArgumentList.Add(argument);
             }
-            start.ArgumentList.Add($"Import-Module '{module}'; Get-VaultModels -ProjectName Sample -ProjectPath '{projectPath}' -ConnectionString '{connectionString}' -GenerateRepositories ${generateRepositories}");
+            start.ArgumentList.Add($"Import-Module '{module}'; {getVaultModels} -ProjectName Sample -ConnectionString '{connectionString}' -GenerateRepositories ${generateRepositories}");
 
             using (Process pwsh = Process.Start(start))
             {
@@ -95,6 +96,15 @@ namespace VaultMap.Tests
             Assert.False(Directory.Exists(Path.Combine(projectPath, "VaultRepositories")));
             Assert.Equal(5, CompileItems().Length);
             Assert.Equal(5, CompileItems().Distinct().Count());
+        }
+
+        [Fact]
+        public void WithoutProjectPath_WritesIntoTheProjectOfTheCurrentLocation()
+        {
+            Assert.Equal(0, GetVaultModels(ConnectionString, false, false));
+
+            Assert.Equal(5, CompileItems().Length);
+            Assert.Contains("namespace Sample.VaultModels", Read("VaultModels/Customer.cs"));
         }
 
         [Fact]

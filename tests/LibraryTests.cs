@@ -169,6 +169,19 @@ namespace VaultMap.Tests
         }
 
         [Fact]
+        public void AContextOfOtherSettings_WorksOnTheirVaultAndItsMetadata()
+        {
+            Assert.Equal(1001, new MPropertyInfo("PD.Email").ID);
+
+            new MFilesContext("PurchasingContext").Add(new CustomerName { Nameortitle = "In the purchasing vault" });
+
+            Assert.Equal(2001, new MPropertyInfo("PD.Email").ID);
+            Assert.Equal("In the purchasing vault", Assert.Single(new MFilesSet<CustomerName>()).Nameortitle);
+            new MFilesContext("SalesContext");
+            Assert.DoesNotContain(new MFilesSet<CustomerName>(), x => x.Nameortitle == "In the purchasing vault");
+        }
+
+        [Fact]
         public void ModelWithoutClassAlias_IsNeitherSavedNorRead()
         {
             var model = new WithoutClassAlias { Nameortitle = "No class" };

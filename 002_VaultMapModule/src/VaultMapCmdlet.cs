@@ -61,12 +61,13 @@ namespace VaultMapModule
             // the run before any file is generated.
             var vault = fileGenerator.GetVault(connectionString);
 
-            var mappingPath = string.Format("{0}", projectPath);
+            // Without a project path, the project is the one in the current location.
+            var mappingPath = string.Format("{0}", string.IsNullOrEmpty(projectPath) ? SessionState.Path.CurrentFileSystemLocation.ProviderPath : projectPath);
             var projectFileName = Path.Combine(mappingPath, projectName + ".csproj");
             var csVaultModelsPath = Path.Combine(mappingPath, "VaultModels") + Path.DirectorySeparatorChar;
             var csVaultRepositoriesPath = Path.Combine(mappingPath, "VaultRepositories") + Path.DirectorySeparatorChar;
             WriteObject("Load project");
-            ProjectCollection pc = new ProjectCollection();
+            using ProjectCollection pc = new ProjectCollection();
             Project project = pc.LoadProject(projectFileName);
             // MSBuild returns an empty string when RootNamespace is not set, and that value is
             // passed on to every generator below.

@@ -67,6 +67,9 @@ namespace MFilesAPI
 			VaultObject vaultObject = vault.GetCheckedOutObject(ObjVer);
 			vaultObject.Versions.RemoveAt(vaultObject.Versions.Count - 1);
 			vaultObject.CheckedOut = false;
+			// A new object that was never checked in goes with its checkout.
+			if (vaultObject.Versions.Count == 0)
+				vault.Objects.Remove((ObjVer.Type, ObjVer.ID));
 
 			return new ObjectVersion(new ObjVer(ObjVer.Type, ObjVer.ID, vaultObject.Versions.Count));
 		}

@@ -40,6 +40,17 @@ namespace VaultMap.Caching
             MemoryCache.Default.Remove(cacheKey, null);
         }
 
+        /// <summary>
+        /// Removes every entry, as the entries of one vault do not hold for another.
+        /// </summary>
+        internal void Clear()
+        {
+            foreach (var item in MemoryCache.Default)
+            {
+                Remove(item.Key);
+            }
+        }
+
         internal dynamic GetOrAdd<T>(string cacheKey, Func<T> addDataFactory, CacheItemPolicy cacheItemPolicy)
         {
             // Check and add are not atomic, so two threads can both run the factory;

@@ -63,6 +63,7 @@ namespace VaultMap.Helpers
         /// Builds a new instance of modelType and fills each property marked with PropertyAlias or
         /// PropertyId from the object's current properties. A property marked with the ObjectID
         /// option receives objectId instead. Needs a public parameterless constructor on modelType.
+        /// Returns null when the object cannot be found.
         /// </summary>
         internal static dynamic GetLatestObjectVersion(int classID, int objectId, Type modelType)
         {
@@ -72,16 +73,22 @@ namespace VaultMap.Helpers
             // Get the actual version
             ObjVer objectVer = GetLatestObjVer(objectType, objectId);
 
+            if (objectVer == null)
+            {
+                return null;
+            }
+
             if (SystemVault.UseObjectCaching)
             {
                 // The cache key is object type plus object ID, not the model type, so two model
-                // classes mapped to the same object share one cached instance.
+                // classes mapped to the same object share one cache entry, which only the model
+                // class it was made for takes.
                 var objectCache = ObjectValueCache.GetObjectValueFromCache(objectType, objectId);
 
                 if (objectCache != null)
                 {
-                    // If the versions are same, we can use the cached object
-                    if (objectCache.Version == objectVer.Version)
+                    // If the versions and model classes are same, we can use the cached object
+                    if (objectCache.Version == objectVer.Version && objectCache.ObjectValue.GetType() == modelType)
                     {
                         return objectCache.ObjectValue;
                     }
@@ -314,7 +321,17 @@ namespace VaultMap.Helpers
             {
                 objectVer = SystemVault.SingleInstance.ObjectOperations.CreateNewObject(objectMFilesType, propVals).ObjVer;
 
-                objectVer = SystemVault.SingleInstance.ObjectOperations.CheckIn(objectVer).ObjVer;
+                // If check-in fails, the checkout is undone so the new object is not left checked
+                // out.
+                try
+                {
+                    objectVer = SystemVault.SingleInstance.ObjectOperations.CheckIn(objectVer).ObjVer;
+                }
+                catch (Exception)
+                {
+                    SystemVault.SingleInstance.ObjectOperations.UndoCheckout(objectVer);
+                    throw;
+                }
             }
             else
             {
@@ -422,11 +439,24 @@ namespace VaultMap.Helpers
                 propValsOfObjects.Add(-1, setPropParams);
             }
 
-            // Update
-            SystemVault.SingleInstance.ObjectPropertyOperations.SetPropertiesOfMultipleObjects(propValsOfObjects);
+            // If setting or check-in fails, the checkouts are undone so no object is left checked
+            // out.
+            try
+            {
+                // Update
+                SystemVault.SingleInstance.ObjectPropertyOperations.SetPropertiesOfMultipleObjects(propValsOfObjects);
 
-            // Checkin
-            objVers = SystemVault.SingleInstance.ObjectOperations.CheckInMultipleObjects(objVers).GetAsObjVers();
+                // Checkin
+                objVers = SystemVault.SingleInstance.ObjectOperations.CheckInMultipleObjects(objVers).GetAsObjVers();
+            }
+            catch (Exception)
+            {
+                foreach (ObjVer objVer in objVers)
+                {
+                    SystemVault.SingleInstance.ObjectOperations.UndoCheckout(objVer);
+                }
+                throw;
+            }
         }
 
         /// <summary>

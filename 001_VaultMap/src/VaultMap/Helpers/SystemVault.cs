@@ -8,6 +8,7 @@ namespace VaultMap.Helpers
     class SystemVault
     {
         private static MFilesAPI.Vault _instance;
+        private static string _instanceSettings;
 
         public static string ConnectionStringSettings { get; set; }
         private static bool _useObjectCaching = false;
@@ -21,15 +22,22 @@ namespace VaultMap.Helpers
         }
 
         /// <summary>
-        /// Lazily connects and logs in once, then reuses the same vault for the process; the null
-        /// check is not locked, so two first callers may each connect.
+        /// Lazily connects and logs in, then reuses the same vault until ConnectionStringSettings
+        /// names other settings; the check is not locked, so two first callers may each connect.
         /// </summary>
         internal static MFilesAPI.Vault SingleInstance
         {
             get
             {
-                if (_instance == null)
+                if (_instance == null || _instanceSettings != ConnectionStringSettings)
                 {
+                    // The metadata and objects cached from the vault of the last settings must not
+                    // be taken for those of the new vault.
+                    if (_instance != null)
+                    {
+                        VaultMap.Caching.GlobalCache.SingleInstance.Clear();
+                    }
+
                     var server = new MFilesAPI.MFilesServerApplication();
 
                     // The connection string is a semicolon-separated list of Key=Value pairs, e.g.
@@ -94,9 +102,10 @@ namespace VaultMap.Helpers
                     server.Connect(authenticationType, username, password, domain, protocol, networkAddress, port, "", false);
 
                     _instance = server.LogInToVaultAdministrative(vaultGUID);
+                    _instanceSettings = ConnectionStringSettings;
 
-                    // Caching defaults to off and is only read on the first connection, so
-                    // UseObjectCaching reports false until SingleInstance has been accessed.
+                    // Caching defaults to off and is read on each connection, so UseObjectCaching
+                    // reports false until SingleInstance has been accessed.
                     bool useCache = false;
 
                     var useCacheSnippet = connArr.Where(x => x.StartsWith("UseObjectCaching=")).FirstOrDefault();
