@@ -35,7 +35,7 @@ namespace VaultMap.Caching
             var result = GlobalCache.SingleInstance.GetOrAdd(cacheKey, addDataFactory, cachePolicy);
             // The cast to int unboxes the dynamic value; it throws if anything else was stored
             // under this key.
-            return (ObjectClass)GetObjectClassFromCache(vault, (int)result); 
+            return GetObjectClassFromCache(vault, (int)result);
         }
 
         internal static int GetObjectClassIDByAliasFromCache(IVault vault, string objectClassAlias)

@@ -35,7 +35,7 @@ namespace VaultMap.Caching
             // the casts to hold.
             var cacheKey = $"{objTypeByAliasPrefix}{objTypeAlias}";
             var result = GlobalCache.SingleInstance.GetOrAdd(cacheKey, addDataFactory, cachePolicy);
-            return (ObjType)GetObjectTypeFromCache(vault, (int)result); // The cached int.
+            return GetObjectTypeFromCache(vault, (int)result); // The cached int.
         }
 
         internal static int GetObjectTypeIDByAliasFromCache(IVault vault, string objTypeAlias)

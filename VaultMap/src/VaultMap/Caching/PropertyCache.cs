@@ -35,7 +35,7 @@ namespace VaultMap.Caching
             var cacheKey = $"{propDefByAliasPrefix}{propDefAlias}";
             var result = GlobalCache.SingleInstance.GetOrAdd(cacheKey, addDataFactory, cachePolicy);
 
-            return (PropertyDef)GetPropertyDefFromCache(vault, (int)result);
+            return GetPropertyDefFromCache(vault, (int)result);
         }
 
         internal static int GetPropertyDefIDByAliasFromCache(IVault vault, string propDefAlias)

@@ -16,7 +16,7 @@ namespace VaultMap.Search
             // in the vault before the condition is built.
             var propDefType = PropertyCache.GetPropertyDefFromCache(SystemVault.SingleInstance, propDef).DataType;
 
-            var c = new MFilesAPI.SearchCondition() as MFilesAPI.SearchCondition;
+            var c = new MFilesAPI.SearchCondition();
             c.ConditionType = MFilesAPI.MFConditionType.MFConditionTypeEqual;
             c.Expression.DataPropertyValuePropertyDef = propDef;
 
@@ -38,7 +38,7 @@ namespace VaultMap.Search
         /// </summary>
         internal static MFilesAPI.SearchCondition NotDeletedCondition()
         {
-            var c = new MFilesAPI.SearchCondition() as MFilesAPI.SearchCondition;
+            var c = new MFilesAPI.SearchCondition();
             c.ConditionType = MFilesAPI.MFConditionType.MFConditionTypeEqual;
             c.Expression.DataStatusValueType = MFilesAPI.MFStatusType.MFStatusTypeDeleted;
             c.TypedValue.SetValue(MFilesAPI.MFDataType.MFDatatypeBoolean, false);
