@@ -53,9 +53,9 @@ namespace VaultMap.Helpers
             }
             else
             {
-                int alias = classAlias.ID;
+                int classID = classAlias.ID;
 
-                return GetLatestObjectVersion(alias, objectId, modelType);
+                return GetLatestObjectVersion(classID, objectId, modelType);
             }
         }
 
@@ -794,8 +794,8 @@ namespace VaultMap.Helpers
 
             foreach (PropertyInfo property in objectType.GetProperties())
             {
-                PropertyOptionAttribute property2 = (property.GetCustomAttribute(typeof(PropertyOptionAttribute)) as PropertyOptionAttribute);
-                if (property2 != null)
+                PropertyOptionAttribute propertyOption = property.GetCustomAttribute(typeof(PropertyOptionAttribute)) as PropertyOptionAttribute;
+                if (propertyOption != null)
                 {
                     returnObjID = (int)property.GetValue(objectToProcess);
                     break;
