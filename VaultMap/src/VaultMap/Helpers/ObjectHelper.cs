@@ -114,7 +114,6 @@ namespace VaultMap.Helpers
 
                         if (propertyAlias != null)
                         {
-                            var propName = propertyAlias.Name;
                             var propertyID = propertyAlias.ID;
 
                             dynamic propertyValue = GetPropertyValue(objectProperties, propertyID);
@@ -143,8 +142,7 @@ namespace VaultMap.Helpers
                         {
                             if (propertyOption.PropertyOption == PropertyOption.ObjectID)
                             {
-                                dynamic propertyValue = objectId;
-                                property.SetValue(returnObject, propertyValue);
+                                property.SetValue(returnObject, objectId);
                             }
                         }
                     }
@@ -282,7 +280,6 @@ namespace VaultMap.Helpers
 
                     if (propertyAlias != null)
                     {
-                        var propName = propertyAlias.Name;
                         var propertyID = propertyAlias.ID;
 
                         // Get the value
@@ -391,7 +388,6 @@ namespace VaultMap.Helpers
 
                         if (propertyAlias != null)
                         {
-                            var propName = propertyAlias.Name;
                             var propertyID = propertyAlias.ID;
 
                             // Get the value
@@ -578,8 +574,6 @@ namespace VaultMap.Helpers
                     // gives an empty list, so the result is never null.
                     try
                     {
-                        var valueCount = propVal.Value.GetValueAsLookups().Count;
-
                         value = new List<int>();
 
                         foreach (Lookup item in propVal.TypedValue.GetValueAsLookups())
@@ -785,12 +779,6 @@ namespace VaultMap.Helpers
             {
                 return returnObjID;
             }
-
-            int classID = classAlias.ID;
-
-            // Get the object type
-            var classObjectType = ObjectClassCache.GetObjectClassFromCache(SystemVault.SingleInstance, classID);
-            var objectMFilesType = classObjectType.ObjectType;
 
             foreach (PropertyInfo property in objectType.GetProperties())
             {
