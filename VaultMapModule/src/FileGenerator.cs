@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
 
 namespace VaultMapModule
@@ -371,8 +370,6 @@ namespace VaultMapModule
         {
             WriteObject($"Build repository files");
 
-            string vaultName = RemoveSpecialCharactersFromString(vault.Name);
-
             // process all classes
             foreach (string item in generatedClassNames)
             {
@@ -469,7 +466,6 @@ namespace VaultMapModule
         {
             WriteObject($"Build MProperty file");
 
-            string vaultName = RemoveSpecialCharactersFromString(vault.Name);
             StringBuilder stringBuilder = new StringBuilder();
 
             // create usings

@@ -1,5 +1,4 @@
 using Microsoft.Build.Evaluation;
-using Microsoft.Build.Execution;
 using System.Collections.Generic;
 using System.IO;
 using System.Management.Automation;
@@ -45,12 +44,7 @@ namespace VaultMapModule
             WriteObject(string.Format("ConnectionString: {0}", string.IsNullOrEmpty(ConnectionString) ? ConnectionString : "****"));
             WriteObject(string.Format("GenerateRepositories: {0}", GenerateRepositories));
 
-            string projectName = ProjectName;
-            string projectPath = ProjectPath;
-            string connectionString = ConnectionString;
-            bool generateRepositories = GenerateRepositories;
-
-            GenerateVaultModels(projectName, connectionString, projectPath, generateRepositories);
+            GenerateVaultModels(ProjectName, ConnectionString, ProjectPath, GenerateRepositories);
         }
 
         private void GenerateVaultModels(string projectName, string connectionString, string projectPath, bool generateRepositories)
@@ -62,7 +56,7 @@ namespace VaultMapModule
             var vault = fileGenerator.GetVault(connectionString);
 
             // Without a project path, the project is the one in the current location.
-            var mappingPath = string.Format("{0}", string.IsNullOrEmpty(projectPath) ? SessionState.Path.CurrentFileSystemLocation.ProviderPath : projectPath);
+            var mappingPath = string.IsNullOrEmpty(projectPath) ? SessionState.Path.CurrentFileSystemLocation.ProviderPath : projectPath;
             var projectFileName = Path.Combine(mappingPath, projectName + ".csproj");
             var csVaultModelsPath = Path.Combine(mappingPath, "VaultModels") + Path.DirectorySeparatorChar;
             var csVaultRepositoriesPath = Path.Combine(mappingPath, "VaultRepositories") + Path.DirectorySeparatorChar;
